@@ -7,7 +7,7 @@ namespace SimpleSAT
     /// <summary>
     /// Three-valued state of one variable during search.
     /// </summary>
-    public enum variableState { T, F, Undecided };
+    public enum variableState { T, F, Undecided, TRUE = T, FALSE = F, UNDECIDED = Undecided };
 
     class DPLLSolver
     {
@@ -144,6 +144,8 @@ namespace SimpleSAT
             }
 
             clausesByVariables = new Dictionary<int, HashSet<int>>();
+            foreach (var variable in f.variables)
+                clausesByVariables.Add(variable, new HashSet<int>());
 
             for (int i = 0; i < f.clauses.Count; i++)
             {

@@ -142,6 +142,8 @@ namespace SimpleSAT
             for (int i = 0; i < f.variables.Count; i++)
                 model.Add(variableState.UNDECIDED);
             clausesByVariables = new Dictionary<int, HashSet<int>>();
+            foreach (int variable in f.variables)
+                clausesByVariables.Add(variable, new HashSet<int>());
             for (int i = 0; i < f.clauses.Count; i++)
             {
                 foreach (int literal in f.clauses[i])
@@ -180,8 +182,6 @@ namespace SimpleSAT
         {
             bool positive = false;
             bool negative = false;
-            // Throws KeyNotFoundException for a variable that occurs in no clause, because init
-            // adds map entries only for variables it sees.
             foreach (var clause in clausesByVariables[i])
             {
                 if(!isDecidedInCurrentModel(clause))
