@@ -11,26 +11,39 @@ namespace SimpleSAT.Tests
     public class ProgramTests
     {
         /// <summary>
-        /// Writes the text to a temporary file, calls Main with the given arguments (the file's
-        /// path when null) and returns the printed lines.
+        /// Calls Main with the given arguments and returns the printed lines.
         /// </summary>
-        static string[] run(string cnf, string[] args = null)
+        static string[] main(string[] args)
         {
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, cnf);
             var output = new StringWriter();
             var oldOutput = Console.Out;
             Console.SetOut(output);
             try
             {
-                typeof(CNFFormula).Assembly.EntryPoint.Invoke(null, new object[] { args ?? new[] { file } });
+                typeof(CNFFormula).Assembly.EntryPoint.Invoke(null, new object[] { args });
             }
             finally
             {
                 Console.SetOut(oldOutput);
-                File.Delete(file);
             }
             return output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries);
+        }
+
+        /// <summary>
+        /// Writes the text to a temporary file and runs the program on it.
+        /// </summary>
+        static string[] run(string cnf)
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, cnf);
+            try
+            {
+                return main(new[] { file });
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         /// <summary>
@@ -70,7 +83,7 @@ namespace SimpleSAT.Tests
             Directory.SetCurrentDirectory(directory);
             try
             {
-                Assert.Equal("UNSATISFIABLE", run("p cnf 1 1\n1 0\n", new string[0])[0]);
+                Assert.Equal("UNSATISFIABLE", main(new string[0])[0]);
             }
             finally
             {
