@@ -69,7 +69,7 @@ namespace SimpleSAT
                 while (!reader.EndOfStream)
                 {
                     var line = reader.ReadLine();
-                    if (line == "")
+                    if (line.Trim() == "")
                         continue;
                     if (line[0] == '%')
                         continue;
