@@ -69,7 +69,7 @@ namespace SimpleSAT
         /// </summary>
         bool isDecidedInCurrentModel(int clauseNumber)
         {
-            bool decided = false;
+            bool foundUndecided = false;
             foreach (var literal in f.clauses[clauseNumber])
             {
                 switch(getValueInCurrentModel(literal))
@@ -79,11 +79,11 @@ namespace SimpleSAT
                     case variableState.T:
                         return true;
                     case variableState.Undecided:
-                        decided = true;
+                        foundUndecided = true;
                         break;
                 }
             }
-            if (decided)
+            if (foundUndecided)
                 return false;
             return true;
         }
