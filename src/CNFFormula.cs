@@ -131,15 +131,13 @@ namespace SimpleSAT
             var result = new List<List<int>>();
             foreach (var litteral in first)
             {
-                var var = litteral;
-                if (second.Contains(-var))
-                    litteralsAppearing.Add(var);
+                if (second.Contains(-litteral))
+                    litteralsAppearing.Add(litteral);
             }
             if (!(litteralsAppearing.Count > 0))
                 return result;
             foreach (var litteral in litteralsAppearing)
             {
-                var var = litteral;
                 var correct = true;
 
                 var clause = new List<int>();
@@ -147,7 +145,7 @@ namespace SimpleSAT
                 {
                     // The pivot and its negation are both left out, and a literal already present
                     // is not repeated.
-                    if (l != var && l != -var)
+                    if (l != litteral && l != -litteral)
                     {
                         if (!clause.Contains(l))
                             clause.Add(l);
@@ -159,7 +157,7 @@ namespace SimpleSAT
                 }
                 foreach (var l in second)
                 {
-                    if (l != var && l != -var)
+                    if (l != litteral && l != -litteral)
                     {
                         if (!clause.Contains(l))
                             clause.Add(l);

@@ -25,18 +25,17 @@ namespace SimpleSAT
         /// </summary>
         variableState getValueInCurrentModel(int literal)
         {
-            int index = literal;
-            if (index < 0)
+            if (literal < 0)
             {
-                if (model[-index - 1] == variableState.Undecided)
+                if (model[-literal - 1] == variableState.Undecided)
                     return variableState.Undecided;
-                if (model[-index - 1] == variableState.T)
+                if (model[-literal - 1] == variableState.T)
                     return variableState.F;
                 else
                     return variableState.T;
             }
             else
-                return model[index - 1];
+                return model[literal - 1];
         }
 
         bool isTrueInCurrentModel(int clauseNumber)
@@ -149,9 +148,9 @@ namespace SimpleSAT
 
             for (int i = 0; i < f.clauses.Count; i++)
             {
-                foreach (var var in f.clauses[i])
+                foreach (var literal in f.clauses[i])
                 {
-                    var variable = var;
+                    var variable = literal;
                     if (variable < 0)
                         variable = -variable;
                     if (!clausesByVariables.ContainsKey(variable))
