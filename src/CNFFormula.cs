@@ -127,16 +127,16 @@ namespace SimpleSAT
         /// </summary>
         public List<List<int>> computeResolvents(List<int> first, List<int> second)
         {
-            var litteralsAppearing = new List<int>();
+            var literalsAppearing = new List<int>();
             var result = new List<List<int>>();
-            foreach (var litteral in first)
+            foreach (var literal in first)
             {
-                if (second.Contains(-litteral))
-                    litteralsAppearing.Add(litteral);
+                if (second.Contains(-literal))
+                    literalsAppearing.Add(literal);
             }
-            if (!(litteralsAppearing.Count > 0))
+            if (!(literalsAppearing.Count > 0))
                 return result;
-            foreach (var litteral in litteralsAppearing)
+            foreach (var literal in literalsAppearing)
             {
                 var correct = true;
 
@@ -145,7 +145,7 @@ namespace SimpleSAT
                 {
                     // The pivot and its negation are both left out, and a literal already present
                     // is not repeated.
-                    if (l != litteral && l != -litteral)
+                    if (l != literal && l != -literal)
                     {
                         if (!clause.Contains(l))
                             clause.Add(l);
@@ -157,7 +157,7 @@ namespace SimpleSAT
                 }
                 foreach (var l in second)
                 {
-                    if (l != litteral && l != -litteral)
+                    if (l != literal && l != -literal)
                     {
                         if (!clause.Contains(l))
                             clause.Add(l);
